@@ -17,4 +17,12 @@ namespace WorkflowBuilder.Gui.Models.Controls
         public List<Control> Controls { get; set; } = new List<Control>();
 
     }
+
+    /// <summary>
+    /// A screen of groups. The list starts empty, so it is never null on a new instance.
+    /// </summary>
+    public class Screen
+    {
+        public List<Group> Groups { get; set; } = new List<Group>();
+    }
 }
