@@ -98,10 +98,10 @@ namespace WorkflowBuilder.Gui
             {
                 WriteTemplateToDatabase(_templatePathTextBox.Text);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 MessageBox.Show($"Error saving template {TemplateGuid} (Rev {TemplateRevision}) to database.  See logs for details!", "Workflow Builder", MessageBoxButton.OK, MessageBoxImage.Error);
-                _logger.Error(ex2, "Error saving template to database!");
+                _logger.Error(ex, "Error saving template to database!");
             }
         }
 
@@ -187,10 +187,10 @@ namespace WorkflowBuilder.Gui
             {
                 DeleteTemplateFromDatabase(_templatePathTextBox.Text);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 MessageBox.Show($"Error deleting template {TemplateGuid} (Rev {TemplateRevision}).  See logs for details!", "Workflow Builder", MessageBoxButton.OK, MessageBoxImage.Error);
-                _logger.Error(ex2, "Error deleting template to database!");
+                _logger.Error(ex, "Error deleting template to database!");
             }
         }
 
